@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MapModel 
+{
+    public int idmap;
+    public bool isResource;
+    public string path;
+}
