@@ -97,7 +97,7 @@ public static class Scenes
         Hide(popup.gameObject);
     }
 
-    public static T Add<T>(string name, Object parent = null) where T : Object
+    static T Add<T>(string name, Object parent = null) where T : Object
     {
         return (T)Make(typeof(T), name, parent);
     }

@@ -349,12 +349,17 @@ namespace UnityEngine
         static Dictionary<string, string> Read() =>
             System.IO.File.Exists(File) ? JsonSerializer.Deserialize<Dictionary<string, string>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, string>();
 
+        static void Write(Dictionary<string, string> prefs)
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            System.IO.File.WriteAllText(File, JsonSerializer.Serialize(prefs));
+        }
+
         static void Set(string key, string value)
         {
             Dictionary<string, string> prefs = Read();
             prefs[key] = value;
-            Directory.CreateDirectory(Application.persistentDataPath);
-            System.IO.File.WriteAllText(File, JsonSerializer.Serialize(prefs));
+            Write(prefs);
         }
 
         public static string GetString(string key, string defaultValue = "") => Read().GetValueOrDefault(key, defaultValue);
@@ -363,7 +368,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, value.ToString());
         public static float GetFloat(string key, float defaultValue = 0) => float.Parse(GetString(key, defaultValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
         public static void Save() { }
-        public static void DeleteAll() => System.IO.File.Delete(File);
+        public static void DeleteAll() => Write(new Dictionary<string, string>());
     }
 
     public static class Application
