@@ -16,6 +16,7 @@ if (args.Length > 0)
 Engine.BuildScene = Scenes.Build;
 SceneManager.LoadScene("Lobby");
 Run(() => LobbyController.instance != null && Engine.Click(LobbyController.instance.tapToPlay));
+Console.WriteLine("Tap to play pressed as it showed, at " + Time.time.ToString("0.00") + " s");
 Console.WriteLine("Tips: " + string.Join(" | ", Constants.listTip));
 Console.WriteLine("Slogans: " + string.Join(" | ", Constants.listSlogan));
 Run(() => Engine.Scene == "Menu");
@@ -60,12 +61,16 @@ foreach (PlayerItemControl item in wait.items)
 Engine.Frame();
 MapControll map = MapControll.instance;
 Console.WriteLine("Battle: " + string.Join(", ", new[] { map.machine, map.darkSky, map.jungle, map.volcano, map.meadow, map.desert, map.galaxy, map.sea, map.waveManager, map.waveManagerNew }
-    .Where(go => go.activeSelf).Select(go => go.name)) + "; " + LoadJson.instance.dataLevel);
+    .Where(go => go.activeSelf).Select(go => go.name)) + "; " + LoadJson.instance.dataLevel.Trim() + "; isplayonline " + Constants.isplayonline);
 
 static void Run(Func<bool> until)
 {
     for (int frame = 0; !until(); frame++)
     {
+        if (Application.quitted)
+        {
+            Environment.Exit(0);
+        }
         if (frame == 600)
         {
             throw new TimeoutException("Ten seconds of frames passed while waiting");

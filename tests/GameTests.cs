@@ -331,12 +331,12 @@ public class GameTests
 
         string cache = "{\"code\":0,\"data\":{\"1\":\"g\",\"2\":[{\"1\":\"c1\",\"2\":\"com.example.cached\",\"3\":\"Cached Game\",\"4\":\"http://localhost:9/icon.png\",\"5\":50}]}}";
         PlayerPrefs.SetString("ALLATRO.Sdk.Services.Ads.MoreGames_cache", cache);
-        PlayerPrefs.SetString("ALLATRO.Sdk.Services.Ads.MoreGames_cache_time", DateTime.UtcNow.AddMinutes(-16).ToString());
+        PlayerPrefs.SetString("ALLATRO.Sdk.Services.Ads.MoreGames_cache_time", DateTime.UtcNow.AddMinutes(-16).ToString(CultureInfo.InvariantCulture));
         failed = 0;
         more.LoadMoreGames(0, 0, true);
         Run(() => failed != 0);
         Assert.Equal(408, failed);
-        PlayerPrefs.SetString("ALLATRO.Sdk.Services.Ads.MoreGames_cache_time", DateTime.UtcNow.AddMinutes(-14).ToString());
+        PlayerPrefs.SetString("ALLATRO.Sdk.Services.Ads.MoreGames_cache_time", DateTime.UtcNow.AddMinutes(-14).ToString(CultureInfo.InvariantCulture));
         failed = 0;
         more.LoadMoreGames(0, 0, true);
         Run(() => !more.IsMoreGamesLoading());

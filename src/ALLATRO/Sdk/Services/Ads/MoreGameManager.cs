@@ -373,9 +373,9 @@ namespace ALLATRO.Sdk.Services.Ads
             string cacheData = PlayerPrefs.GetString(MOREGAME_CACHE, null);
             if (!string.IsNullOrEmpty(cacheTime) && !string.IsNullOrEmpty(cacheData))
             {
-                // The time was written with the default DateTime.ToString, so parsing relies on
-                // the same culture settings when read back.
-                DateTime time = DateTime.Parse(cacheTime);
+                // The time is written and read in the invariant culture, so a change of the
+                // device's language does not break the cache.
+                DateTime time = DateTime.Parse(cacheTime, System.Globalization.CultureInfo.InvariantCulture);
 
                 int checktimeout = DateTime.Compare(time.AddMinutes(MOREGAME_CACHE_TIMEOUT), DateTime.UtcNow);
                 if (checktimeout > 0)// not out of date
@@ -534,7 +534,7 @@ namespace ALLATRO.Sdk.Services.Ads
                     }
                     // The raw response text is stored, so the cache is read back with the same
                     // deserialization path.
-                    PlayerPrefs.SetString(MOREGAME_CACHE_TIME, DateTime.UtcNow.ToString());
+                    PlayerPrefs.SetString(MOREGAME_CACHE_TIME, DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     PlayerPrefs.SetString(MOREGAME_CACHE, resp.DataAsText);
                     TakeAdData(moreGameResponse.data);
                 }
