@@ -30,9 +30,10 @@ public class GameTests
         // A fresh start: empty PlayerPrefs and no singletons left from an earlier test.
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "galaxy-shooter-tests");
         PlayerPrefs.DeleteAll();
-        typeof(OnlineManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        typeof(PlayerDataManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        SdkManager.Instance.serverUrl = "http://localhost:7982/";
+        foreach (Type singleton in new[] { typeof(OnlineManager), typeof(PlayerDataManager), typeof(SdkManager) })
+        {
+            singleton.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
         Constants.currentLevel = 1;
         Constants.isEnless = 0;
         Constants.isplayonline = 0;
