@@ -35,8 +35,11 @@ if (more.ShowMoreGames())
     more.OnBack();
 }
 AdManager ads = Object.FindObjectOfType<AdManager>();
+int images = 0;
+ads.imageLoader.onImageLoaded += (bundleId, sprite) => images++;
 ads.LoadAd(1);
-Run(() => ads.fullPopupController.IsAdLoaded(1) || Time.time > 3);
+float giveUp = Time.time + 3;
+Run(() => images == 3 || Time.time > giveUp);
 ads.ShowAd(1);
 Console.WriteLine("Popup slides: " + ads.fullPopupController.itemAds.contentRectTransform.childCount);
 if (ads.fullPopupController.IsAdShowing())
