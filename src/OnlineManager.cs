@@ -274,7 +274,7 @@ public class OnlineManager
     public void sortlistPlayer()
     {
         listplayers.Sort(delegate (PlayerModel x, PlayerModel y) {
-            return x.score <= y.score ? 1 : -1;
+            return y.score.CompareTo(x.score);
         });
     }
 
@@ -388,7 +388,7 @@ public class OnlineManager
         {
             PlayerModel p = ALLATRO.Sdk.Services.PlayerData.PlayerDataManager.Instance.mPlayer;
             string url = string.Format("http://game-server.example:7982/galaxy/update?username={0}&password=&level={1}&money={2}&win={3}&lose={4}&crystal={5}&coin={6}",
-                p.userid, p.level, p.money, p.win, p.lose, Constants.GetCrystal(), Constants.GetGold());
+                System.Uri.EscapeDataString(p.userid), p.level, p.money, p.win, p.lose, Constants.GetCrystal(), Constants.GetGold());
             using (WWW www = new WWW(url))
             {
                 yield return www;

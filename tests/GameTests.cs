@@ -272,11 +272,13 @@ public class GameTests
         PlayerModel me = PlayerDataManager.Instance.mPlayer;
         Constants.SetCrystal(35);
         Constants.AddCoin(1200);
-        me.userid = "pilot-" + Guid.NewGuid().ToString("N");
+        // An e-mail address as the name reaches the server escaped, "+" and all.
+        string id = Guid.NewGuid().ToString("N");
+        me.userid = "pilot+" + id + "@example.com";
         me.level = 3;
         me.win = 4;
         me.lose = 2;
-        string line = "/galaxy/update?username=" + me.userid + "&password=&level=3&money=0&win=4&lose=2&crystal=35&coin=1200";
+        string line = "/galaxy/update?username=pilot%2B" + id + "%40example.com&password=&level=3&money=0&win=4&lose=2&crystal=35&coin=1200";
         TopControl.Instance.StartCoroutine(OnlineManager.getInstance().updatePlayer());
         for (int i = 0; i < 30; i++)
         {
@@ -325,7 +327,12 @@ public class GameTests
         MoreGameManager more = Object.FindObjectOfType<MoreGameManager>();
         int failed = 0;
         more.RegisterListener(null, (code, message) => failed = code, null, null, null, null);
+        // A request that cannot be prepared fails at once and blocks no later load.
+        SdkManager.Instance.serverUrl = string.Empty;
+        more.LoadMoreGames(0, 0, true);
+        Assert.Equal(400, failed);
         SdkManager.Instance.serverUrl = "http://localhost:9/";
+        failed = 0;
         more.LoadMoreGames(0, 0, true);
         Run(() => failed != 0);
         Assert.Equal(408, failed);

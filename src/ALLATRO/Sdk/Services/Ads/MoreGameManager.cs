@@ -464,8 +464,8 @@ namespace ALLATRO.Sdk.Services.Ads
                     pathAPI.Append("&limit=" + limit);
                 }
 
-                // Set just before the request is sent and cleared first thing in the callback, so
-                // LoadMoreGames cannot queue a second request.
+                // Set just before the request is sent and cleared first thing in the callback, or
+                // here when it cannot be sent, so LoadMoreGames cannot queue a second request.
                 isAdLoading = true;
                 BestHTTP.HTTPRequest request;
                 if (ALLATRO.Sdk.Services.Manager.SdkManager.Instance.PrepareRequest(pathAPI.ToString(), BestHTTP.HTTPMethods.Get, this.GetAdCallback, out request))
@@ -474,6 +474,7 @@ namespace ALLATRO.Sdk.Services.Ads
                 }
                 else
                 {
+                    isAdLoading = false;
                     if (onFailedToLoad != null)
                     {
                         onFailedToLoad.Invoke(400, "Sdk manager is not initialized");
@@ -482,6 +483,7 @@ namespace ALLATRO.Sdk.Services.Ads
             }
             catch (Exception)
             {
+                isAdLoading = false;
                 if (onFailedToLoad != null)
                 {
                     onFailedToLoad.Invoke(400, "Sdk manager is not initialized");
