@@ -24,7 +24,7 @@ namespace ALLATRO.Sdk.Services.Ads
         {
             // Converts screen pixels to canvas reference units so each slide fills the screen.
             // Example: reference width 720 on a 1440-wide screen gives 0.5.
-            float ratio = (float)canvasScaler.referenceResolution.x / (float)cellSizeX;
+            float ratio = canvasScaler.referenceResolution.x / cellSizeX;
             this.popupController = popupController;
             int index = 0;
             for (int i = 0; i < listAdData.Count; i++)
@@ -81,7 +81,6 @@ namespace ALLATRO.Sdk.Services.Ads
             {
                 GameObject dot = Instantiate(dotPrefab);
                 dot.transform.SetParent(dotGroupTransform, false);
-                Image img = dot.GetComponent<Image>();
                 dot.GetComponent<RectTransform>().localPosition = new Vector3(locationX + (i * distanceBetweenTwoDot), 0, 0);
             }
         }
