@@ -13,7 +13,7 @@ namespace ALLATRO.Sdk.Services.Ads
     {
         private Dictionary<int, FullPopupData> dictPopupData = new Dictionary<int, FullPopupData>();
         private List<string> listAdGameNameShowing = new List<string>();
-        private List<string> listGetIdShowed = new List<string>();
+        private List<string> listBundleIdShowed = new List<string>();
         private ImageLoader imageLoader;
         private Sprite coinSprite;
         private int viewTime;
@@ -138,9 +138,9 @@ namespace ALLATRO.Sdk.Services.Ads
         {
             // Each bundle's impression is logged once for the lifetime of this controller, not
             // once per showing.
-            if (!listGetIdShowed.Contains(bundleId))
+            if (!listBundleIdShowed.Contains(bundleId))
             {
-                listGetIdShowed.Add(bundleId);
+                listBundleIdShowed.Add(bundleId);
                 PopupData data = dictPopupData[idAdShowing].GetPopupDataByBundleId(bundleId);
                 AdHelper.AddToListAdImpressions(data.BundleId, data.ImgUrl);
                 AdHelper.SendLogShowAd(data.GetId, null);
@@ -152,7 +152,6 @@ namespace ALLATRO.Sdk.Services.Ads
         /// </summary>
         public void ClickAds(string bundleId)
         {
-            FullPopupData fullPopupData = dictPopupData[idAdShowing];
             PopupData data = dictPopupData[idAdShowing].GetPopupDataByBundleId(bundleId);
             if (!AdHelper.IsReceivedReward(data.BundleId))
             {
