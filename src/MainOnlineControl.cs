@@ -45,7 +45,7 @@ public class MainOnlineControl : MonoBehaviour
         if(Constants.GetGold()>=arrMoney[idx])
         {
             betSelected = idx;
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < arrMoney.Length; i++)
             {
                 if (i == idx)
                 {

@@ -18,8 +18,8 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each job from its start, in the example host's scenes. The ad and stats tests need the
-/// stand-in server on port 7982 and the game-server.example hosts entry.
+/// Each part of the game from its start, in the example host's scenes. The ad and stats tests
+/// need the stand-in server on port 7982 and the game-server.example hosts entry.
 /// </summary>
 public class GameTests
 {
